@@ -131,6 +131,8 @@ namespace ZENLEREX.Win.Frm
 			pdGrid.BeginPrint += delegate { iLine = 0; };
 			pdGrid.PrintPage += delegate(object sender, PrintPageEventArgs e)
 			{
+				// Mono 打印到打印机时把 1/100 英寸的坐标当作点 (1/72 英寸) 来画: 缩回原来大小
+				if(!pdGrid.PrintController.IsPreview && Type.GetType("Mono.Runtime") != null) e.Graphics.ScaleTransform(0.72f, 0.72f);
 				float fHeight = Font.GetHeight(e.Graphics) * 1.5f;
 				for(float fTop = e.MarginBounds.Top; iLine < alLines.Count && fTop + fHeight <= e.MarginBounds.Bottom; iLine++, fTop += fHeight)
 				{
