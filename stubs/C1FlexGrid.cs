@@ -93,7 +93,12 @@ namespace C1.Win.C1FlexGrid
 		public int Row
 		{
 			get { return CurrentCellAddress.Y + Rows.Fixed; }
-			set { CurrentCell = value < Rows.Fixed ? null : base[Col >= 0 ? Col : Columns.GetFirstColumn(DataGridViewElementStates.Visible).Index, value - Rows.Fixed]; }
+			set
+			{
+				int iCol = Col;
+				foreach(DataGridViewColumn dcColumn in Columns) if(iCol < 0 && dcColumn.Visible) iCol = dcColumn.Index;
+				CurrentCell = value < Rows.Fixed ? null : base[iCol, value - Rows.Fixed];
+			}
 		}
 
 		public int Col

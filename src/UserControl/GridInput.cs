@@ -104,6 +104,8 @@ namespace ZENLEREX.Win.UserControl
 			{
 				dtGridDataSource = value;
 				if(value == null) return;
+				// 重新装入数据时, 未保存的修改作废
+				EndEdit();
 				iChangedRow = -1;
 				Rows.Count = Rows.Fixed;
 				Rows.Count = Rows.Fixed + value.Rows.Count + DataRows;
@@ -128,6 +130,7 @@ namespace ZENLEREX.Win.UserControl
 
 		public void DelRow(int Row)
 		{
+			EndEdit();
 			if(Row == iChangedRow) iChangedRow = -1;
 			Rows.Remove(Row);
 		}
