@@ -34,16 +34,16 @@ namespace ZENLEREX.Win.Frm
 		}
 
 		/// <summary>
-		/// 读取外观文件 Styles/StylesCode.xml: 在工具栏与网格之间生成录入控件 (下移 Top), 给网格加列
+		/// 读取外观文件 Styles/StylesCode.xml: 在工具栏与网格之间生成录入控件 (下移 InputTop), 给网格加列
 		/// </summary>
-		public void CommonlyInputInitialize(string StylesCode, int Top)
+		public void CommonlyInputInitialize(string StylesCode, int InputTop)
 		{
 			dsStyles.ReadXml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Styles/" + StylesCode + ".xml"));
 			int iLeft = 10;
 			foreach(DataRow drInput in dsStyles.Tables["InputControls"].Rows)
 			{
 				MyInputText mitInput = new MyInputText(drInput["Name"].ToString(), drInput["Caption"].ToString());
-				mitInput.Location = new Point(iLeft, 50 + Top);
+				mitInput.Location = new Point(iLeft, 50 + InputTop);
 				mitInput.TextChangedLeave += new EventHandler(InputText_TextChangedLeave);
 				Controls.Add(mitInput);
 				iLeft += mitInput.Width + 10;
