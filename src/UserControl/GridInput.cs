@@ -123,8 +123,7 @@ namespace ZENLEREX.Win.UserControl
 			DataTable dtRow = new DataTable(DataTableName);
 			foreach(DataGridViewColumn dcColumn in Cols) dtRow.Columns.Add(dcColumn.Name);
 			DataRow drRow = dtRow.Rows.Add();
-			foreach(DataGridViewColumn dcColumn in Cols)
-				if(this[Row, dcColumn.Name] != null) drRow[dcColumn.Name] = this[Row, dcColumn.Name];
+			foreach(DataGridViewColumn dcColumn in Cols) drRow[dcColumn.Name] = this[Row, dcColumn.Name] ?? DBNull.Value;
 			return dtRow;
 		}
 
