@@ -539,7 +539,7 @@ namespace ZENLEREX.Client.Zalrotro
 		{
 			// A row edit is refused until an item category is entered. Setting Cancel and putting
 			// Row back to e.Row keeps the cursor on the unsaved row, so its edits are not lost.
-			if(!TextEmpty())
+			if(!TextNotEmpty())
 			{
 				e.Cancel = true;
 				gridInputAddRow.Row = e.Row;
@@ -685,10 +685,10 @@ namespace ZENLEREX.Client.Zalrotro
 		}
 
 		/// <summary>
-		/// This returns true when the category is filled, despite its name. When the category is
-		/// blank it shows an error and moves focus to the input.
+		/// This returns true when the category is filled. When the category is blank it shows an
+		/// error and moves focus to the input.
 		/// </summary>
-		private bool TextEmpty()
+		private bool TextNotEmpty()
 		{
 			string TextItemSortCode = ((MyInputText)ZENLEREX.Win.Common.CommonFunction.FindControl(this,"ItemSortCode")).TextBoxText.ToString().Trim();
 			if(TextItemSortCode == "" || TextItemSortCode == null)
