@@ -632,13 +632,13 @@ namespace ZENLEREX.Client.Zalrotro
 			// call.
 			if (gridInputAddRow[gridInputAddRow.Row, OperationColumnID] == null)
 			{
-				// The key is sent as a Name/Value pair in a QueryCondition table. The row is
-				// dropped from the grid only after the server confirms the delete, so a failed
-				// delete keeps it visible.
 				gridInputAddRow.DelRow(gridInputAddRow.Row);
 				return;
 			}
 
+			// The key is sent as a Name/Value pair in a QueryCondition table. The row is
+			// dropped from the grid only after the server confirms the delete, so a failed
+			// delete keeps it visible.
 			AccessDataSet adsDel =new AccessDataSet();
 			DataSet dsDel = adsDel.CreatInDataSet(ServerDelOperationItemSortCode);
 			DataTable dtDel = new DataTable("QueryCondition");
